@@ -16,9 +16,8 @@ namespace Ascent.Ui.Mobile
                 return;
             }
             object backendUri = Current.Properties["BackendUri"];
-            // A stored null still opens the main screen; only a non-string value sends the user
-            // back to activation.
-            if (backendUri != null &&
+            // A stored null or any non-string value sends the user back to activation.
+            if (backendUri == null ||
                 backendUri.GetType() != typeof(string))
             {
                 MainPage = new ActivatePage();

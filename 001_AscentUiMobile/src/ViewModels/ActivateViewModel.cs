@@ -1,4 +1,3 @@
-using Ascent.Ui.Mobile.Services;
 using System;
 using System.Net.Http;
 using System.Text;
@@ -106,7 +105,7 @@ namespace Ascent.Ui.Mobile.ViewModels
             });
 
             _client = new HttpClient();
-            _client.BaseAddress = new Uri(@"https://activation.hrms-backend.example/api/");
+            _client.BaseAddress = new Uri(Environment.GetEnvironmentVariable("ASCENT_ACTIVATION_URI") ?? @"https://activation.hrms-backend.example/api/");
             _client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", "ABCDEFGHIJKLMNOPQRSTUVWXYZ");
             _client.DefaultRequestHeaders.Accept.Clear();
             _client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
@@ -186,9 +185,9 @@ namespace Ascent.Ui.Mobile.ViewModels
                 }
                 else
                 {
-                    // A non-success HTTP status leaves completionData null, so listeners receive
-                    // null rather than a failure object.
+                    // A non-success HTTP status is reported as a failure like the other paths.
                     activated = false;
+                    completionData = new CompletedEventArgs() { Success = false, Message = "Activation failed: the server answered " + (int)response.StatusCode + " " + response.ReasonPhrase + "." };
                 }
             }
             if (activated)

@@ -1,4 +1,3 @@
-using Ascent.Ui.Mobile.Services;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -63,9 +63,9 @@ namespace Ascent.Ui.Mobile.Views
                 location = await Geolocation.GetLastKnownLocationAsync();
                 if (location != null)
                 {
-                    // Asks for a fresh fix only when the cached one is less than three minutes
-                    // old; an older cached location is kept as is.
-                    if (location.Timestamp.LocalDateTime.AddMinutes(3) > DateTime.Now)
+                    // Asks for a fresh fix only when the cached one is three minutes old or more;
+                    // a younger cached location is kept as is.
+                    if (location.Timestamp.LocalDateTime.AddMinutes(3) <= DateTime.Now)
                     {
                         // A failed or timed-out request can replace a usable cached location with
                         // null, leaving Lat and Lon unset.
