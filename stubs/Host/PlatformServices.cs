@@ -22,29 +22,7 @@ namespace Ascent.Ui.Mobile.Host
 
         public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
 
-        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
-        {
-            switch (size)
-            {
-                case NamedSize.Micro:
-                    return 10;
-                case NamedSize.Caption:
-                    return 12;
-                case NamedSize.Body:
-                case NamedSize.Subtitle:
-                    return 16;
-                case NamedSize.Medium:
-                    return 17;
-                case NamedSize.Large:
-                    return 22;
-                case NamedSize.Title:
-                    return 24;
-                case NamedSize.Header:
-                    return 96;
-                default:
-                    return 14;
-            }
-        }
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => 14;
 
         public Color GetNamedColor(string name) => Color.Default;
 

@@ -99,8 +99,9 @@ namespace Ascent.Ui.Mobile.Tests
         [Fact]
         public void DownloadsListsEachCachedFile()
         {
-            Assert.Empty(Rows(OpenDownloads()));
-            Assert.Equal("No files available", OpenDownloads().FindByName<CollectionView>("downloadsCollectionView").EmptyView);
+            DownloadsPage empty = OpenDownloads();
+            Assert.Empty(Rows(empty));
+            Assert.Equal("No files available", empty.FindByName<CollectionView>("downloadsCollectionView").EmptyView);
 
             File.WriteAllBytes(Path.Combine(cacheDir, "payslip.pdf"), new byte[2048]);
             File.WriteAllBytes(Path.Combine(cacheDir, "files.ZIP"), new byte[1500]);
