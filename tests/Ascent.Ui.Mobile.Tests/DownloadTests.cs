@@ -82,6 +82,10 @@ namespace Ascent.Ui.Mobile.Tests
 
             webView.InvokeAction("../outside.zip|data:application/zip;base64," + Convert.ToBase64String(data));
             Assert.False(File.Exists(Path.Combine(cacheDir, "..", "outside.zip")));
+
+            webView.InvokeAction("notes.txt|data:text/plain,abc");
+            webView.InvokeAction("notes.txt;base64," + Convert.ToBase64String(data));
+            Assert.Empty(Directory.GetFiles(cacheDir, "notes*"));
         }
 
         [Fact]

@@ -29,11 +29,13 @@ namespace Ascent.Ui.Mobile.Views
 			// Expects "name|data:...;base64,..." where the first field is the file name and the
 			// second carries the MIME prefix.
 			String[] parameters = url.Split('|');
+			if (parameters.Length < 2) { return; }
 
 			String fileName = parameters[0];
-			// Decodes everything after the first ";base64," marker; IndexOf's -1 would otherwise
-			// decode from position 7.
-			byte[] bytes = Convert.FromBase64String(url.Substring(url.IndexOf(BASE64_MARK) + BASE64_MARK.Length));
+			// Decodes everything after the first ";base64," marker; data without one is not saved.
+			int dataStart = url.IndexOf(BASE64_MARK);
+			if (dataStart < 0) { return; }
+			byte[] bytes = Convert.FromBase64String(url.Substring(dataStart + BASE64_MARK.Length));
 
 			String cachePath = HelperService.GetCachePath();
 			String filePath = Path.Combine(cachePath, fileName);
