@@ -38,7 +38,6 @@ namespace Ascent.Ui.Mobile.Views
             var devicePlatform = DeviceInfo.Platform.ToString();
             var deviceIdiom = DeviceInfo.Idiom.ToString();
             var deviceType = DeviceInfo.DeviceType.ToString();
-            var d = deviceManufacturer + " " + deviceModel + " " + deviceName + " " + devicePlatform + " " + deviceVersion;
             // Joins manufacturer, model, name, platform and version with single spaces, e.g.
             // "Maker X1 Phone Android 12".
             myvm.DeviceId = deviceManufacturer + " " + deviceModel + " " + deviceName + " " + devicePlatform + " " + deviceVersion;
